@@ -6,7 +6,6 @@ using Callavio;
 using Callavio.AI;
 using Callavio.AI.Entities;
 using Callavio.Engine;
-using TheTrench;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
@@ -116,7 +115,7 @@ namespace The_Trench
             {
                 GameManager.LoadPlayerCharacter();
                 gm.CreateNpcCharacter("Content\\Models\\Characters\\smallOffice", "Supr-Neva");
-                string[] textureFiles = Directory.GetFiles(@"Content\Textures\Background");
+                string[] textureFiles = Directory.GetFiles(Path.Combine("Content", "Textures", "Background"));
                 // The content manager loads by asset name without extension, so only the file name
                 // of a randomly picked file is kept. Next(Length) gives an index from 0 to Length
                 // - 1; an empty folder makes the indexing throw.
@@ -165,7 +164,7 @@ namespace The_Trench
             // FpsCounter draw over the models.
             graphics.GraphicsDevice.Clear(Color.Black);
 
-            foreach (Agent agent in gm.AIManager.Agents)
+            foreach (Agent agent in GameManager.AIManager.Agents)
             {
                 GraphicsHelper.DrawClippedModel(agent.Model);
             }

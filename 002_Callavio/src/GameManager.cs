@@ -190,9 +190,19 @@ namespace Callavio
             set { GameManager.currentState = value; }
         }
 
+        /// <summary>
+        /// Gives the player the level's start health and puts the camera at its start position,
+        /// looking along its start orientation where one is given.
+        /// </summary>
         public static void LoadPlayerCharacter()
         {
-
+            PlayerStartInformation start = level.PlayerStartInformation;
+            playerManager.Player.Health = start.PlayerStartHealth;
+            camera.Position = start.PlayerStartPosition;
+            if (start.PlayerStartOrientation != Vector3.Zero)
+            {
+                camera.LookAt(start.PlayerStartPosition + start.PlayerStartOrientation);
+            }
         }
 
         public Random Random
@@ -221,9 +231,6 @@ namespace Callavio
             npcCharacter.Model = content.Load<Model>(Path.GetDirectoryName(Path.GetFullPath(model)) + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(model));
             npcCharacter.Visible = true;
             npcCharacter.Enabled = true;
-
-            // Added in addition to the constructor's own registration, so the agent appears twice.
-            AIManager.Agents.Add(npcCharacter);
         }
     }
 }

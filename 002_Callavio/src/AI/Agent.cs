@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Callavio.AI.Entities;
 using Callavio.AI.States;
-using Callavio.Entities;
 using Callavio.Scripting;
 
 namespace Callavio.AI
@@ -61,8 +60,7 @@ namespace Callavio.AI
 
             if (aiManager != null)
             {
-                // The agent registers itself with the AIManager service when one is present;
-                // GameManager.CreateNpcCharacter adds it again, so it ends up listed twice.
+                // The agent registers itself with the AIManager service when one is present.
                 aiManager.Agents.Add(this);
             }
 

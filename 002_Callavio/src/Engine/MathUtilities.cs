@@ -235,24 +235,24 @@ namespace Callavio.Engine
         }
 
         /// <summary>
-        /// Computes the rejection of a vector by the normal normal of a plane.
+        /// Computes the projection of a vector onto the unit normal of a plane.
         /// </summary>
-        /// <param name="v">Vector whose rejection is sought </param>
+        /// <param name="v">Vector whose projection is sought </param>
         /// <param name="normal"> The normal of the line or plane bording the normal </param>
-        /// <returns> The rejection of v by normal </returns>
+        /// <returns> The projection of v onto normal </returns>
         public static Vector3 ProjectionOntoNormal(Vector3 v, Vector3 normal)
         {
-            return v * Dot(ref v, ref normal);
+            return normal * Dot(ref v, ref normal);
         }
         /// <summary>
-        /// Computes the rejection of a vector by the normal normal of a plane.
+        /// Computes the projection of a vector onto the unit normal of a plane.
         /// </summary>
-        /// <param name="v">Vector whose rejection is sought </param>
+        /// <param name="v">Vector whose projection is sought </param>
         /// <param name="normal"> The normal of the line or plane bording the normal </param>
-        /// <param name="result"> Object to be put a copy of the rejection of v by normal</param>
+        /// <param name="result"> Object to be put a copy of the projection of v onto normal</param>
         public static void ProjectionOntoNormal(ref Vector3 v, ref Vector3 normal, out Vector3 result)
         {
-            result = v * Dot(ref v, ref normal);
+            result = normal * Dot(ref v, ref normal);
         }
 
         /// <summary>
@@ -1284,7 +1284,7 @@ namespace Callavio.Engine
         /// <param name="plane">Plane to normalize</param>
         public static void Normalize(ref Plane plane)
         {
-            float f = 1.0f / Sqrt(plane.Normal.X * plane.Normal.X + plane.Normal.Y * plane.Normal.Y + plane.Normal.Z * plane.Normal.Z + plane.D * plane.D);
+            float f = 1.0f / Sqrt(plane.Normal.X * plane.Normal.X + plane.Normal.Y * plane.Normal.Y + plane.Normal.Z * plane.Normal.Z);
 
             plane.Normal.X *= f;
             plane.Normal.Y *= f;

@@ -1,7 +1,7 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Callavio.AI;
-using Callavio.Entities;
+using Callavio.AI.Entities;
 using Callavio.ParticleSystems;
 
 namespace Callavio.Engine.GameStates

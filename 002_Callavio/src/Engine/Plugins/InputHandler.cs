@@ -10,6 +10,7 @@ namespace Callavio.Engine.Plugins
     using System.Linq;
     using System.Xml.Serialization;
     using Console;
+    using Console = Callavio.Console;
 
     /// <summary>
     /// Manages the input devices of this platform.
@@ -490,7 +491,7 @@ namespace Callavio.Engine.Plugins
         public static void SaveMappingsCommand(string[] commands)
         {
             // The path is relative to the current working directory, not to the executable.
-            SaveMappings(@".\keys.xml");
+            SaveMappings("keys.xml");
         }
 
         public static void SaveMappings(Stream stream)

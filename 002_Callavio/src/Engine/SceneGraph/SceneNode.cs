@@ -102,7 +102,7 @@ namespace Callavio.Engine.SceneGraph
             for (int j = 0; j < 8; j++)
             {
                 // Each child spans from the centre of this node to one corner of its box.
-                nodes[j].bounds = new BoundingBox(centrePoint, corners[j]);
+                nodes[j].bounds = new BoundingBox(Vector3.Min(centrePoint, corners[j]), Vector3.Max(centrePoint, corners[j]));
             }
 
             // Assign models to containing subdivisions.
@@ -263,9 +263,10 @@ namespace Callavio.Engine.SceneGraph
         /// </summary>
         public void Initialize()
         {
-            // The bounds start as the unit cube around the origin and only grow from there, so
-            // they always include that cube.
+            // The bounds are those of the entities' meshes; a node with no entities keeps the unit
+            // cube around the origin.
             BoundingBox b = new BoundingBox(-Vector3.One, Vector3.One);
+            bool seeded = false;
             if (entities != null)
             {
                 foreach (PhysicalEntity ent in entities)
@@ -275,7 +276,8 @@ namespace Callavio.Engine.SceneGraph
                         BoundingBox meshBounds = BoundingBox.CreateFromSphere(mesh.BoundingSphere);
                         BoundingBox merged;
                         BoundingBox.CreateMerged(ref b, ref meshBounds, out merged);
-                        b = merged;
+                        b = seeded ? merged : meshBounds;
+                        seeded = true;
                     }
                 }
             }

@@ -1,0 +1,9 @@
+namespace Callavio.Scripting
+{
+    /// <summary>
+    /// A script an agent can carry.
+    /// </summary>
+    public class Script
+    {
+    }
+}

@@ -1,0 +1,316 @@
+// Stand-in for the XNA Framework's game components and services, which no package registry
+// serves for this platform (net48 on Mono). It keeps the component model the engine builds on:
+// the component interfaces, game time, components with enable/visible/order properties that raise
+// change events, the component collection with added/removed events, and the service container.
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace Microsoft.Xna.Framework
+{
+    public interface IGameComponent
+    {
+        void Initialize();
+    }
+
+    public interface IUpdateable
+    {
+        bool Enabled { get; }
+        int UpdateOrder { get; }
+        void Update(GameTime gameTime);
+        event EventHandler EnabledChanged;
+        event EventHandler UpdateOrderChanged;
+    }
+
+    public interface IDrawable
+    {
+        bool Visible { get; }
+        int DrawOrder { get; }
+        void Draw(GameTime gameTime);
+        event EventHandler VisibleChanged;
+        event EventHandler DrawOrderChanged;
+    }
+
+    public class GameTime
+    {
+        public GameTime()
+        {
+        }
+
+        public GameTime(TimeSpan totalRealTime, TimeSpan elapsedRealTime, TimeSpan totalGameTime, TimeSpan elapsedGameTime)
+        {
+            TotalRealTime = totalRealTime;
+            ElapsedRealTime = elapsedRealTime;
+            TotalGameTime = totalGameTime;
+            ElapsedGameTime = elapsedGameTime;
+        }
+
+        public TimeSpan TotalRealTime { get; private set; }
+        public TimeSpan ElapsedRealTime { get; private set; }
+        public TimeSpan TotalGameTime { get; private set; }
+        public TimeSpan ElapsedGameTime { get; private set; }
+    }
+
+    public class GameComponent : IGameComponent, IUpdateable, IDisposable
+    {
+        private readonly Game game;
+        private bool enabled = true;
+        private int updateOrder;
+
+        public GameComponent(Game game)
+        {
+            // A null game is accepted: some entities are built before, or without, a game.
+            this.game = game;
+        }
+
+        public Game Game
+        {
+            get { return game; }
+        }
+
+        public bool Enabled
+        {
+            get { return enabled; }
+            set
+            {
+                if (enabled != value)
+                {
+                    enabled = value;
+                    EnabledChanged?.Invoke(this, EventArgs.Empty);
+                }
+            }
+        }
+
+        public int UpdateOrder
+        {
+            get { return updateOrder; }
+            set
+            {
+                if (updateOrder != value)
+                {
+                    updateOrder = value;
+                    UpdateOrderChanged?.Invoke(this, EventArgs.Empty);
+                }
+            }
+        }
+
+        public event EventHandler EnabledChanged;
+        public event EventHandler UpdateOrderChanged;
+
+        public virtual void Initialize()
+        {
+        }
+
+        public virtual void Update(GameTime gameTime)
+        {
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+            // A disposed component leaves its game's component list.
+            if (disposing && game != null)
+            {
+                game.Components.Remove(this);
+            }
+        }
+    }
+
+    public class DrawableGameComponent : GameComponent, IDrawable
+    {
+        private bool visible = true;
+        private int drawOrder;
+
+        public DrawableGameComponent(Game game)
+            : base(game)
+        {
+        }
+
+        public bool Visible
+        {
+            get { return visible; }
+            set
+            {
+                if (visible != value)
+                {
+                    visible = value;
+                    OnVisibleChanged(this, EventArgs.Empty);
+                }
+            }
+        }
+
+        public int DrawOrder
+        {
+            get { return drawOrder; }
+            set
+            {
+                if (drawOrder != value)
+                {
+                    drawOrder = value;
+                    OnDrawOrderChanged(this, EventArgs.Empty);
+                }
+            }
+        }
+
+        public GraphicsDevice GraphicsDevice
+        {
+            get
+            {
+                IGraphicsDeviceService service = GraphicsService;
+                return service == null ? null : service.GraphicsDevice;
+            }
+        }
+
+        private IGraphicsDeviceService GraphicsService
+        {
+            get { return Game == null ? null : Game.Services.GetService(typeof(IGraphicsDeviceService)) as IGraphicsDeviceService; }
+        }
+
+        public event EventHandler VisibleChanged;
+        public event EventHandler DrawOrderChanged;
+
+        public override void Initialize()
+        {
+            base.Initialize();
+            if (GraphicsService != null)
+            {
+                LoadGraphicsContent(true);
+            }
+        }
+
+        public virtual void Draw(GameTime gameTime)
+        {
+        }
+
+        protected virtual void LoadGraphicsContent(bool loadAllContent)
+        {
+        }
+
+        protected virtual void UnloadGraphicsContent(bool unloadAllContent)
+        {
+        }
+
+        protected virtual void OnVisibleChanged(object sender, EventArgs args)
+        {
+            VisibleChanged?.Invoke(sender, args);
+        }
+
+        protected virtual void OnDrawOrderChanged(object sender, EventArgs args)
+        {
+            DrawOrderChanged?.Invoke(sender, args);
+        }
+    }
+
+    public class GameComponentCollectionEventArgs : EventArgs
+    {
+        public GameComponentCollectionEventArgs(IGameComponent gameComponent)
+        {
+            GameComponent = gameComponent;
+        }
+
+        public IGameComponent GameComponent { get; private set; }
+    }
+
+    public sealed class GameComponentCollection : Collection<IGameComponent>
+    {
+        public event EventHandler<GameComponentCollectionEventArgs> ComponentAdded;
+        public event EventHandler<GameComponentCollectionEventArgs> ComponentRemoved;
+
+        protected override void InsertItem(int index, IGameComponent item)
+        {
+            CheckNew(item);
+            base.InsertItem(index, item);
+            ComponentAdded?.Invoke(this, new GameComponentCollectionEventArgs(item));
+        }
+
+        protected override void SetItem(int index, IGameComponent item)
+        {
+            CheckNew(item);
+            IGameComponent old = this[index];
+            base.SetItem(index, item);
+            ComponentRemoved?.Invoke(this, new GameComponentCollectionEventArgs(old));
+            ComponentAdded?.Invoke(this, new GameComponentCollectionEventArgs(item));
+        }
+
+        protected override void RemoveItem(int index)
+        {
+            IGameComponent old = this[index];
+            base.RemoveItem(index);
+            ComponentRemoved?.Invoke(this, new GameComponentCollectionEventArgs(old));
+        }
+
+        protected override void ClearItems()
+        {
+            IGameComponent[] old = new IGameComponent[Count];
+            CopyTo(old, 0);
+            base.ClearItems();
+            foreach (IGameComponent item in old)
+            {
+                ComponentRemoved?.Invoke(this, new GameComponentCollectionEventArgs(item));
+            }
+        }
+
+        private void CheckNew(IGameComponent item)
+        {
+            if (item == null)
+            {
+                throw new ArgumentNullException("item");
+            }
+            if (IndexOf(item) >= 0)
+            {
+                throw new ArgumentException("The component is already in the collection.", "item");
+            }
+        }
+    }
+
+    public class GameServiceContainer : IServiceProvider
+    {
+        private readonly Dictionary<Type, object> services = new Dictionary<Type, object>();
+
+        public void AddService(Type serviceType, object provider)
+        {
+            if (serviceType == null)
+            {
+                throw new ArgumentNullException("serviceType");
+            }
+            if (provider == null)
+            {
+                throw new ArgumentNullException("provider");
+            }
+            if (!serviceType.IsInstanceOfType(provider))
+            {
+                throw new ArgumentException("The provider is not a " + serviceType.FullName + ".", "provider");
+            }
+            if (services.ContainsKey(serviceType))
+            {
+                throw new ArgumentException("A service of type " + serviceType.FullName + " is already registered.", "serviceType");
+            }
+            services.Add(serviceType, provider);
+        }
+
+        public object GetService(Type serviceType)
+        {
+            if (serviceType == null)
+            {
+                throw new ArgumentNullException("serviceType");
+            }
+            object provider;
+            return services.TryGetValue(serviceType, out provider) ? provider : null;
+        }
+
+        public void RemoveService(Type serviceType)
+        {
+            if (serviceType == null)
+            {
+                throw new ArgumentNullException("serviceType");
+            }
+            services.Remove(serviceType);
+        }
+    }
+}
