@@ -18,8 +18,12 @@ namespace Microsoft.Xna.Framework.Graphics
         public string Name { get; private set; }
         public BoundingSphere BoundingSphere { get; private set; }
 
+        // Nothing is rasterised, so the count of draws is what drawing leaves behind.
+        public int DrawCount { get; private set; }
+
         public void Draw()
         {
+            DrawCount++;
         }
     }
 

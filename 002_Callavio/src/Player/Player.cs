@@ -126,13 +126,13 @@ namespace Callavio.Player
             InputHandler.RegisterKey(Keys.LeftControl, delegate { MovementSpeed /= 2; }, delegate { MovementSpeed *= 2; });
             InputHandler.RegisterKey(Keys.LeftAlt, delegate { MovementSpeed /= 100; }, delegate { MovementSpeed *= 100; });
 
-            // Mouse position is treated as normalised, with 0.5 as the centre. Movement only sets
+            // Mouse position is relative, from -1 to 1 with 0 as the centre. Movement only sets
             // the look flags; the centred callbacks clear them.
             InputHandler.RegisterMouseMovedX(delegate
             {
-                if (InputHandler.MousePosition.X > 0.5f)
+                if (InputHandler.MousePosition.X > 0f)
                     lookRight = true;
-                else if (InputHandler.MousePosition.X < 0.5f)
+                else if (InputHandler.MousePosition.X < 0f)
                     lookLeft = true;
             });
             InputHandler.RegisterMouseXCentered(delegate
@@ -141,9 +141,9 @@ namespace Callavio.Player
             });
             InputHandler.RegisterMouseMovedY(delegate
             {
-                if (InputHandler.MousePosition.Y > 0.5f)
+                if (InputHandler.MousePosition.Y > 0f)
                     lookDown = true;
-                else if (InputHandler.MousePosition.Y < 0.5f)
+                else if (InputHandler.MousePosition.Y < 0f)
                     lookUp = true;
             });
             InputHandler.RegisterMouseYCentered(delegate
