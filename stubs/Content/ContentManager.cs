@@ -1,6 +1,6 @@
 // Stand-in for the XNA Framework's content manager, which no package registry serves for this
 // platform (net48 on Mono). Instead of compiled .xnb files it reads source assets: an asset name
-// (no extension, '\' or '/' separators, relative to RootDirectory or absolute) finds the file of
+// (no extension, '\' or '/' separators, relative to the working folder or absolute) finds the file of
 // that name with any extension, loaded by the requested type: Texture2D from an image
 // (png/bmp/jpg), SpriteFont from a .spritefont XML description (FontName, Size, optional Style),
 // and Model from a placeholder OBJ subset ("o <name>" starts a mesh, "v x y z" adds a vertex,
@@ -37,7 +37,6 @@ namespace Microsoft.Xna.Framework.Content
     {
         private static readonly string[] imageExtensions = { ".png", ".bmp", ".jpg", ".jpeg", ".gif", ".tif", ".tiff" };
         private readonly Dictionary<string, object> assets;
-        private string rootDirectory = "";
 
         public ContentManager(IServiceProvider serviceProvider)
         {
@@ -49,19 +48,13 @@ namespace Microsoft.Xna.Framework.Content
             assets = new Dictionary<string, object>(windows ? StringComparer.OrdinalIgnoreCase : StringComparer.Ordinal);
         }
 
-        public string RootDirectory
-        {
-            get { return rootDirectory; }
-            set { rootDirectory = value ?? ""; }
-        }
-
         public T Load<T>(string assetName)
         {
             if (string.IsNullOrEmpty(assetName))
             {
                 throw new ArgumentNullException("assetName");
             }
-            string path = Path.GetFullPath(Path.Combine(Normalize(rootDirectory), Normalize(assetName)));
+            string path = Path.GetFullPath(Normalize(assetName));
             object asset;
             if (!assets.TryGetValue(path, out asset))
             {

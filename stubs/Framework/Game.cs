@@ -54,21 +54,6 @@ namespace Microsoft.Xna.Framework
                 }
             }
         }
-
-        public Rectangle ClientBounds
-        {
-            get
-            {
-                Form form = game.Form;
-                if (form != null)
-                {
-                    SD.Point origin = form.PointToScreen(SD.Point.Empty);
-                    return new Rectangle(origin.X, origin.Y, form.ClientSize.Width, form.ClientSize.Height);
-                }
-                SD.Bitmap backBuffer = game.BackBuffer;
-                return backBuffer == null ? new Rectangle() : new Rectangle(0, 0, backBuffer.Width, backBuffer.Height);
-            }
-        }
     }
 
     public class Game : IDisposable
@@ -78,8 +63,6 @@ namespace Microsoft.Xna.Framework
         private readonly GameWindow window;
         private bool initialized;
         private bool exitRequested;
-        private bool mouseVisible;
-        private bool cursorHidden;
         private GameForm form;
 
         public Game()
@@ -112,16 +95,6 @@ namespace Microsoft.Xna.Framework
 
         public bool IsFixedTimeStep { get; set; }
 
-        public bool IsMouseVisible
-        {
-            get { return mouseVisible; }
-            set
-            {
-                mouseVisible = value;
-                UpdateCursor();
-            }
-        }
-
         internal Form Form
         {
             get { return form; }
@@ -152,7 +125,6 @@ namespace Microsoft.Xna.Framework
                 InputFeed.Window = form;
                 SyncWindow();
                 form.Show();
-                UpdateCursor();
 
                 TimeSpan frame = TimeSpan.FromTicks(TimeSpan.TicksPerSecond / 60);
                 Stopwatch clock = Stopwatch.StartNew();
@@ -187,11 +159,6 @@ namespace Microsoft.Xna.Framework
                 InputFeed.ReleaseAll();
                 if (form != null)
                 {
-                    if (cursorHidden)
-                    {
-                        Cursor.Show();
-                        cursorHidden = false;
-                    }
                     form.Close();
                     form.Dispose();
                     form = null;
@@ -230,23 +197,6 @@ namespace Microsoft.Xna.Framework
                 {
                     form.ClientSize = backBuffer.Size;
                 }
-            }
-        }
-
-        private void UpdateCursor()
-        {
-            bool hide = form != null && !mouseVisible;
-            if (hide != cursorHidden)
-            {
-                if (hide)
-                {
-                    Cursor.Hide();
-                }
-                else
-                {
-                    Cursor.Show();
-                }
-                cursorHidden = hide;
             }
         }
 

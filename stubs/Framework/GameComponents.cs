@@ -220,40 +220,12 @@ namespace Microsoft.Xna.Framework
     public sealed class GameComponentCollection : Collection<IGameComponent>
     {
         public event EventHandler<GameComponentCollectionEventArgs> ComponentAdded;
-        public event EventHandler<GameComponentCollectionEventArgs> ComponentRemoved;
 
         protected override void InsertItem(int index, IGameComponent item)
         {
             CheckNew(item);
             base.InsertItem(index, item);
             ComponentAdded?.Invoke(this, new GameComponentCollectionEventArgs(item));
-        }
-
-        protected override void SetItem(int index, IGameComponent item)
-        {
-            CheckNew(item);
-            IGameComponent old = this[index];
-            base.SetItem(index, item);
-            ComponentRemoved?.Invoke(this, new GameComponentCollectionEventArgs(old));
-            ComponentAdded?.Invoke(this, new GameComponentCollectionEventArgs(item));
-        }
-
-        protected override void RemoveItem(int index)
-        {
-            IGameComponent old = this[index];
-            base.RemoveItem(index);
-            ComponentRemoved?.Invoke(this, new GameComponentCollectionEventArgs(old));
-        }
-
-        protected override void ClearItems()
-        {
-            IGameComponent[] old = new IGameComponent[Count];
-            CopyTo(old, 0);
-            base.ClearItems();
-            foreach (IGameComponent item in old)
-            {
-                ComponentRemoved?.Invoke(this, new GameComponentCollectionEventArgs(item));
-            }
         }
 
         private void CheckNew(IGameComponent item)
@@ -302,15 +274,6 @@ namespace Microsoft.Xna.Framework
             }
             object provider;
             return services.TryGetValue(serviceType, out provider) ? provider : null;
-        }
-
-        public void RemoveService(Type serviceType)
-        {
-            if (serviceType == null)
-            {
-                throw new ArgumentNullException("serviceType");
-            }
-            services.Remove(serviceType);
         }
     }
 }

@@ -70,7 +70,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public int BackBufferWidth { get; set; }
         public int BackBufferHeight { get; set; }
         public MultiSampleType MultiSampleType { get; set; }
-        public int MultiSampleQuality { get; set; }
     }
 
     public class GraphicsDevice : IDisposable

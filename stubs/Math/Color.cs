@@ -46,16 +46,9 @@ namespace Microsoft.Xna.Framework
         public byte B { get { return b; } }
         public byte A { get { return a; } }
 
-        public static Color Transparent { get { return new Color(0, 0, 0, 0); } }
-        public static Color TransparentBlack { get { return new Color(0, 0, 0, 0); } }
         public static Color White { get { return new Color(255, 255, 255); } }
         public static Color Black { get { return new Color(0, 0, 0); } }
-        public static Color Red { get { return new Color(255, 0, 0); } }
-        public static Color Green { get { return new Color(0, 128, 0); } }
-        public static Color Blue { get { return new Color(0, 0, 255); } }
         public static Color Yellow { get { return new Color(255, 255, 0); } }
-        public static Color Gray { get { return new Color(128, 128, 128); } }
-        public static Color CornflowerBlue { get { return new Color(100, 149, 237); } }
 
         // NaN counts as 0.
         private static byte ToByte(float value)
@@ -74,11 +67,6 @@ namespace Microsoft.Xna.Framework
         public Vector4 ToVector4()
         {
             return new Vector4(r / 255f, g / 255f, b / 255f, a / 255f);
-        }
-
-        public Vector3 ToVector3()
-        {
-            return new Vector3(r / 255f, g / 255f, b / 255f);
         }
 
         public static bool operator ==(Color x, Color y)

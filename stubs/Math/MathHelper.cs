@@ -7,10 +7,8 @@ namespace Microsoft.Xna.Framework
     public static class MathHelper
     {
         public const float E = (float)Math.E;
-        public const float Pi = (float)Math.PI;
         public const float PiOver2 = (float)(Math.PI / 2.0);
         public const float PiOver4 = (float)(Math.PI / 4.0);
-        public const float TwoPi = (float)(Math.PI * 2.0);
 
         public static float ToRadians(float degrees)
         {

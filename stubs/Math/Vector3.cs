@@ -36,7 +36,6 @@ namespace Microsoft.Xna.Framework
         public static Vector3 Right { get { return new Vector3(1f, 0f, 0f); } }
         public static Vector3 Left { get { return new Vector3(-1f, 0f, 0f); } }
         public static Vector3 Forward { get { return new Vector3(0f, 0f, -1f); } }
-        public static Vector3 Backward { get { return new Vector3(0f, 0f, 1f); } }
 
         public float Length()
         {
@@ -137,15 +136,6 @@ namespace Microsoft.Xna.Framework
                 v.X * m.M11 + v.Y * m.M21 + v.Z * m.M31 + m.M41,
                 v.X * m.M12 + v.Y * m.M22 + v.Z * m.M32 + m.M42,
                 v.X * m.M13 + v.Y * m.M23 + v.Z * m.M33 + m.M43);
-        }
-
-        // Row vector with w = 0: only the upper 3x3 block applies.
-        public static Vector3 TransformNormal(Vector3 v, Matrix m)
-        {
-            return new Vector3(
-                v.X * m.M11 + v.Y * m.M21 + v.Z * m.M31,
-                v.X * m.M12 + v.Y * m.M22 + v.Z * m.M32,
-                v.X * m.M13 + v.Y * m.M23 + v.Z * m.M33);
         }
 
         public static Vector3 operator +(Vector3 a, Vector3 b)
