@@ -18,10 +18,6 @@ namespace Microsoft.Xna.Framework.Content
     [Serializable]
     public class ContentLoadException : Exception
     {
-        public ContentLoadException()
-        {
-        }
-
         public ContentLoadException(string message)
             : base(message)
         {
@@ -33,7 +29,7 @@ namespace Microsoft.Xna.Framework.Content
         }
     }
 
-    public class ContentManager : IDisposable
+    public class ContentManager
     {
         private static readonly string[] imageExtensions = { ".png", ".bmp", ".jpg", ".jpeg", ".gif", ".tif", ".tiff" };
         private readonly Dictionary<string, object> assets;
@@ -79,11 +75,6 @@ namespace Microsoft.Xna.Framework.Content
                 }
             }
             assets.Clear();
-        }
-
-        public void Dispose()
-        {
-            Unload();
         }
 
         private static string Normalize(string path)

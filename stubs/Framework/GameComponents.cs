@@ -1,7 +1,8 @@
 // Stand-in for the XNA Framework's game components and services, which no package registry
 // serves for this platform (net48 on Mono). It keeps the component model the engine builds on:
-// the component interfaces, game time, components with enable/visible/order properties that raise
-// change events, the component collection with added/removed events, and the service container.
+// the component interfaces, game time, components with enable/order properties, drawable ones
+// whose visible/draw-order properties raise change events, the component collection with its
+// added event, and the service container.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -19,8 +20,6 @@ namespace Microsoft.Xna.Framework
         bool Enabled { get; }
         int UpdateOrder { get; }
         void Update(GameTime gameTime);
-        event EventHandler EnabledChanged;
-        event EventHandler UpdateOrderChanged;
     }
 
     public interface IDrawable
@@ -40,13 +39,11 @@ namespace Microsoft.Xna.Framework
 
         public GameTime(TimeSpan totalRealTime, TimeSpan elapsedRealTime, TimeSpan totalGameTime, TimeSpan elapsedGameTime)
         {
-            TotalRealTime = totalRealTime;
             ElapsedRealTime = elapsedRealTime;
             TotalGameTime = totalGameTime;
             ElapsedGameTime = elapsedGameTime;
         }
 
-        public TimeSpan TotalRealTime { get; private set; }
         public TimeSpan ElapsedRealTime { get; private set; }
         public TimeSpan TotalGameTime { get; private set; }
         public TimeSpan ElapsedGameTime { get; private set; }
@@ -72,31 +69,14 @@ namespace Microsoft.Xna.Framework
         public bool Enabled
         {
             get { return enabled; }
-            set
-            {
-                if (enabled != value)
-                {
-                    enabled = value;
-                    EnabledChanged?.Invoke(this, EventArgs.Empty);
-                }
-            }
+            set { enabled = value; }
         }
 
         public int UpdateOrder
         {
             get { return updateOrder; }
-            set
-            {
-                if (updateOrder != value)
-                {
-                    updateOrder = value;
-                    UpdateOrderChanged?.Invoke(this, EventArgs.Empty);
-                }
-            }
+            set { updateOrder = value; }
         }
-
-        public event EventHandler EnabledChanged;
-        public event EventHandler UpdateOrderChanged;
 
         public virtual void Initialize()
         {
@@ -189,10 +169,6 @@ namespace Microsoft.Xna.Framework
         }
 
         protected virtual void LoadGraphicsContent(bool loadAllContent)
-        {
-        }
-
-        protected virtual void UnloadGraphicsContent(bool unloadAllContent)
         {
         }
 

@@ -52,7 +52,7 @@ namespace Microsoft.Xna.Framework.Graphics
         }
     }
 
-    public class BasicEffect : IDisposable
+    public class BasicEffect
     {
         private readonly EffectTechnique technique = new EffectTechnique();
 
@@ -83,10 +83,6 @@ namespace Microsoft.Xna.Framework.Graphics
         }
 
         public void End()
-        {
-        }
-
-        public void Dispose()
         {
         }
     }

@@ -16,12 +16,7 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public enum PrimitiveType
     {
-        PointList = 1,
-        LineList,
-        LineStrip,
-        TriangleList,
-        TriangleStrip,
-        TriangleFan,
+        TriangleList = 4,
     }
 
     public enum MultiSampleType
@@ -47,8 +42,6 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public struct Viewport
     {
-        public int X { get; set; }
-        public int Y { get; set; }
         public int Width { get; set; }
         public int Height { get; set; }
     }
@@ -188,28 +181,11 @@ namespace Microsoft.Xna.Framework.Graphics
             {
                 throw new ArgumentOutOfRangeException(vertexOffset < 0 ? "vertexOffset" : "primitiveCount");
             }
-            long needed;
-            switch (primitiveType)
+            if (primitiveType != PrimitiveType.TriangleList)
             {
-                case PrimitiveType.PointList:
-                    needed = primitiveCount;
-                    break;
-                case PrimitiveType.LineList:
-                    needed = 2L * primitiveCount;
-                    break;
-                case PrimitiveType.LineStrip:
-                    needed = primitiveCount + 1L;
-                    break;
-                case PrimitiveType.TriangleList:
-                    needed = 3L * primitiveCount;
-                    break;
-                case PrimitiveType.TriangleStrip:
-                case PrimitiveType.TriangleFan:
-                    needed = primitiveCount + 2L;
-                    break;
-                default:
-                    throw new ArgumentOutOfRangeException("primitiveType");
+                throw new ArgumentOutOfRangeException("primitiveType");
             }
+            long needed = 3L * primitiveCount;
             if (primitiveCount > 0 && vertexOffset + needed > vertexData.Length)
             {
                 throw new ArgumentException("vertexData holds too few vertices for " + primitiveCount + " primitives.", "vertexData");

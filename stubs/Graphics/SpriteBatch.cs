@@ -75,7 +75,7 @@ namespace Microsoft.Xna.Framework.Graphics
         }
     }
 
-    public class SpriteBatch : IDisposable
+    public class SpriteBatch
     {
         private readonly GraphicsDevice device;
         private SD.Graphics canvas;
@@ -123,15 +123,6 @@ namespace Microsoft.Xna.Framework.Graphics
             }
         }
 
-        public void Draw(Texture2D texture, Vector2 position, Color color)
-        {
-            if (texture == null)
-            {
-                throw new ArgumentNullException("texture");
-            }
-            Draw(texture, new SD.RectangleF(position.X, position.Y, texture.Width, texture.Height), color);
-        }
-
         public void Draw(Texture2D texture, Rectangle destinationRectangle, Color color)
         {
             if (texture == null)
@@ -139,15 +130,6 @@ namespace Microsoft.Xna.Framework.Graphics
                 throw new ArgumentNullException("texture");
             }
             Draw(texture, new SD.RectangleF(destinationRectangle.X, destinationRectangle.Y, destinationRectangle.Width, destinationRectangle.Height), color);
-        }
-
-        public void Dispose()
-        {
-            if (canvas != null)
-            {
-                canvas.Dispose();
-                canvas = null;
-            }
         }
 
         private SD.Graphics Canvas

@@ -12,6 +12,8 @@ namespace Microsoft.Xna.Framework.Input
     {
         None = 0,
         Back = 8,
+        // Nothing reads Tab, but without the name key 9 would print as "9" and the console
+        // would type it.
         Tab = 9,
         Enter = 13,
         Escape = 27,
@@ -26,9 +28,7 @@ namespace Microsoft.Xna.Framework.Input
         LeftShift = 160,
         RightShift = 161,
         LeftControl = 162,
-        RightControl = 163,
         LeftAlt = 164,
-        RightAlt = 165,
         OemTilde = 192,
     }
 
@@ -36,18 +36,6 @@ namespace Microsoft.Xna.Framework.Input
     {
         // One bit for each key code from 0 to 255.
         private ulong bits0, bits1, bits2, bits3;
-
-        public KeyboardState(params Keys[] keys)
-        {
-            bits0 = bits1 = bits2 = bits3 = 0;
-            if (keys != null)
-            {
-                foreach (Keys key in keys)
-                {
-                    Set(key, true);
-                }
-            }
-        }
 
         public bool IsKeyDown(Keys key)
         {

@@ -6,8 +6,6 @@ namespace Microsoft.Xna.Framework
 {
     public class BoundingFrustum
     {
-        private Matrix matrix;
-
         // Normalised planes with normals pointing into the frustum, so a point p is inside all
         // of them when Dot(Normal, p) + D >= 0 for each.
         private readonly Plane[] planes = new Plane[6];
@@ -21,10 +19,8 @@ namespace Microsoft.Xna.Framework
         // point is inside when -w <= x <= w, -w <= y <= w and 0 <= z <= w.
         public Matrix Matrix
         {
-            get { return matrix; }
             set
             {
-                matrix = value;
                 Matrix m = value;
                 planes[0] = MakePlane(m.M14 + m.M11, m.M24 + m.M21, m.M34 + m.M31, m.M44 + m.M41);
                 planes[1] = MakePlane(m.M14 - m.M11, m.M24 - m.M21, m.M34 - m.M31, m.M44 - m.M41);

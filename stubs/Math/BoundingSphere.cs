@@ -35,11 +35,5 @@ namespace Microsoft.Xna.Framework
             }
             return new BoundingSphere(center, (float)Math.Sqrt(radiusSquared));
         }
-
-        public bool Intersects(BoundingSphere sphere)
-        {
-            float r = Radius + sphere.Radius;
-            return (Center - sphere.Center).LengthSquared() <= r * r;
-        }
     }
 }

@@ -5,7 +5,7 @@ using System;
 namespace Microsoft.Xna.Framework
 {
     [Serializable]
-    public struct Color : IEquatable<Color>
+    public struct Color
     {
         private byte r, g, b, a;
 
@@ -36,11 +36,6 @@ namespace Microsoft.Xna.Framework
         {
         }
 
-        public Color(Vector3 color)
-            : this(color.X, color.Y, color.Z, 1f)
-        {
-        }
-
         public byte R { get { return r; } }
         public byte G { get { return g; } }
         public byte B { get { return b; } }
@@ -67,31 +62,6 @@ namespace Microsoft.Xna.Framework
         public Vector4 ToVector4()
         {
             return new Vector4(r / 255f, g / 255f, b / 255f, a / 255f);
-        }
-
-        public static bool operator ==(Color x, Color y)
-        {
-            return x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
-        }
-
-        public static bool operator !=(Color x, Color y)
-        {
-            return !(x == y);
-        }
-
-        public bool Equals(Color other)
-        {
-            return this == other;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is Color && this == (Color)obj;
-        }
-
-        public override int GetHashCode()
-        {
-            return (r << 24) | (g << 16) | (b << 8) | a;
         }
     }
 }

@@ -15,11 +15,6 @@ namespace Microsoft.Xna.Framework
             return (float)(degrees * (Math.PI / 180.0));
         }
 
-        public static float ToDegrees(float radians)
-        {
-            return (float)(radians * (180.0 / Math.PI));
-        }
-
         public static float Clamp(float value, float min, float max)
         {
             return value < min ? min : (value > max ? max : value);

@@ -34,7 +34,6 @@ namespace Microsoft.Xna.Framework
         [XmlIgnore]
         public Vector3 Translation
         {
-            get { return new Vector3(M41, M42, M43); }
             set
             {
                 M41 = value.X;
@@ -107,13 +106,6 @@ namespace Microsoft.Xna.Framework
                 0f, 0f, nearPlaneDistance * farPlaneDistance / range, 0f);
         }
 
-        public static Matrix Multiply(Matrix a, Matrix b)
-        {
-            Matrix result;
-            Multiply(ref a, ref b, out result);
-            return result;
-        }
-
         public static void Multiply(ref Matrix a, ref Matrix b, out Matrix result)
         {
             result = new Matrix(
@@ -142,13 +134,6 @@ namespace Microsoft.Xna.Framework
             return result;
         }
 
-        public static Matrix Transpose(Matrix m)
-        {
-            Matrix result;
-            Transpose(ref m, out result);
-            return result;
-        }
-
         public static void Transpose(ref Matrix m, out Matrix result)
         {
             result = new Matrix(
@@ -156,13 +141,6 @@ namespace Microsoft.Xna.Framework
                 m.M12, m.M22, m.M32, m.M42,
                 m.M13, m.M23, m.M33, m.M43,
                 m.M14, m.M24, m.M34, m.M44);
-        }
-
-        public static Matrix Invert(Matrix m)
-        {
-            Matrix result;
-            Invert(ref m, out result);
-            return result;
         }
 
         // Laplace expansion along the top two rows: sN are 2x2 minors of rows 1-2 and cN the

@@ -11,13 +11,5 @@ namespace Microsoft.Xna.Framework
         public float Y;
         public float Z;
         public float W;
-
-        public Quaternion(float x, float y, float z, float w)
-        {
-            X = x;
-            Y = y;
-            Z = z;
-            W = w;
-        }
     }
 }

@@ -1,12 +1,11 @@
 // Stand-in for the XNA Framework's Vector2, which no package registry serves for this platform
 // (net48 on Mono). It holds only the members this project calls.
 using System;
-using System.Globalization;
 
 namespace Microsoft.Xna.Framework
 {
     [Serializable]
-    public struct Vector2 : IEquatable<Vector2>
+    public struct Vector2
     {
         public float X;
         public float Y;
@@ -19,21 +18,6 @@ namespace Microsoft.Xna.Framework
 
         public static Vector2 Zero { get { return new Vector2(0f, 0f); } }
 
-        public static Vector2 operator +(Vector2 a, Vector2 b)
-        {
-            return new Vector2(a.X + b.X, a.Y + b.Y);
-        }
-
-        public static Vector2 operator -(Vector2 a, Vector2 b)
-        {
-            return new Vector2(a.X - b.X, a.Y - b.Y);
-        }
-
-        public static Vector2 operator *(Vector2 v, float f)
-        {
-            return new Vector2(v.X * f, v.Y * f);
-        }
-
         public static bool operator ==(Vector2 a, Vector2 b)
         {
             return a.X == b.X && a.Y == b.Y;
@@ -44,11 +28,6 @@ namespace Microsoft.Xna.Framework
             return !(a == b);
         }
 
-        public bool Equals(Vector2 other)
-        {
-            return this == other;
-        }
-
         public override bool Equals(object obj)
         {
             return obj is Vector2 && this == (Vector2)obj;
@@ -57,11 +36,6 @@ namespace Microsoft.Xna.Framework
         public override int GetHashCode()
         {
             return X.GetHashCode() ^ (Y.GetHashCode() * 397);
-        }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.CurrentCulture, "{{X:{0} Y:{1}}}", X, Y);
         }
     }
 }

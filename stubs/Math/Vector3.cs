@@ -32,9 +32,7 @@ namespace Microsoft.Xna.Framework
         public static Vector3 UnitY { get { return new Vector3(0f, 1f, 0f); } }
         public static Vector3 UnitZ { get { return new Vector3(0f, 0f, 1f); } }
         public static Vector3 Up { get { return new Vector3(0f, 1f, 0f); } }
-        public static Vector3 Down { get { return new Vector3(0f, -1f, 0f); } }
         public static Vector3 Right { get { return new Vector3(1f, 0f, 0f); } }
-        public static Vector3 Left { get { return new Vector3(-1f, 0f, 0f); } }
         public static Vector3 Forward { get { return new Vector3(0f, 0f, -1f); } }
 
         public float Length()
@@ -92,29 +90,14 @@ namespace Microsoft.Xna.Framework
             return new Vector3(Math.Max(a.X, b.X), Math.Max(a.Y, b.Y), Math.Max(a.Z, b.Z));
         }
 
-        public static Vector3 Add(Vector3 a, Vector3 b)
-        {
-            return a + b;
-        }
-
         public static void Add(ref Vector3 a, ref Vector3 b, out Vector3 result)
         {
             result = new Vector3(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
         }
 
-        public static Vector3 Subtract(Vector3 a, Vector3 b)
-        {
-            return a - b;
-        }
-
         public static void Subtract(ref Vector3 a, ref Vector3 b, out Vector3 result)
         {
             result = new Vector3(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
-        }
-
-        public static Vector3 Multiply(Vector3 value, float scale)
-        {
-            return value * scale;
         }
 
         public static Vector3 Multiply(Vector3 a, Vector3 b)
@@ -171,11 +154,6 @@ namespace Microsoft.Xna.Framework
         public static Vector3 operator /(Vector3 v, float f)
         {
             return new Vector3(v.X / f, v.Y / f, v.Z / f);
-        }
-
-        public static Vector3 operator /(Vector3 a, Vector3 b)
-        {
-            return new Vector3(a.X / b.X, a.Y / b.Y, a.Z / b.Z);
         }
 
         public static bool operator ==(Vector3 a, Vector3 b)

@@ -20,14 +20,6 @@ namespace Microsoft.Xna.Framework
             W = w;
         }
 
-        public Vector4(Vector3 value, float w)
-        {
-            X = value.X;
-            Y = value.Y;
-            Z = value.Z;
-            W = w;
-        }
-
         // Row vector: v' = v * m.
         public static Vector4 Transform(Vector4 v, Matrix m)
         {
@@ -51,16 +43,6 @@ namespace Microsoft.Xna.Framework
         public static Vector4 operator *(Vector4 a, Vector4 b)
         {
             return new Vector4(a.X * b.X, a.Y * b.Y, a.Z * b.Z, a.W * b.W);
-        }
-
-        public static Vector4 operator *(Vector4 v, float f)
-        {
-            return new Vector4(v.X * f, v.Y * f, v.Z * f, v.W * f);
-        }
-
-        public static Vector4 operator *(float f, Vector4 v)
-        {
-            return new Vector4(v.X * f, v.Y * f, v.Z * f, v.W * f);
         }
     }
 }
