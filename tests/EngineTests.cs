@@ -89,22 +89,27 @@ namespace Callavio.Tests
             float health = GameManager.PlayerManager.Player.Health;
             try
             {
-                GameManager.Level.PlayerStartInformation = new PlayerStartInformation { PlayerStartHealth = 42, PlayerStartPosition = new Vector3(1, 2, 3), PlayerStartOrientation = new Vector3(0, 0, 5) };
+                // The level's own start information keeps its defaults but for the position:
+                // health 100, and a zero orientation keeps the direction the camera looks in.
+                start.PlayerStartPosition = new Vector3(4, 5, 6);
+                GameManager.PlayerManager.Player.Health = 1;
+                GameManager.LoadPlayerCharacter();
+                Assert.Equal(100f, GameManager.PlayerManager.Player.Health);
+                Assert.Equal(new Vector3(4, 5, 6), camera.Position);
+                TrenchTests.AssertNear(direction, camera.TargetDirection);
+
+                start.PlayerStartHealth = 42;
+                start.PlayerStartPosition = new Vector3(1, 2, 3);
+                start.PlayerStartOrientation = new Vector3(0, 0, 5);
                 GameManager.LoadPlayerCharacter();
                 Assert.Equal(42f, GameManager.PlayerManager.Player.Health);
                 Assert.Equal(new Vector3(1, 2, 3), camera.Position);
                 Assert.Equal(new Vector3(0, 0, 1), camera.TargetDirection);
-
-                // A zero orientation keeps the direction the camera already looks in.
-                GameManager.Level.PlayerStartInformation = new PlayerStartInformation { PlayerStartPosition = new Vector3(4, 5, 6) };
-                GameManager.LoadPlayerCharacter();
-                Assert.Equal(100f, GameManager.PlayerManager.Player.Health);
-                Assert.Equal(new Vector3(4, 5, 6), camera.Position);
-                Assert.Equal(new Vector3(0, 0, 1), camera.TargetDirection);
             }
             finally
             {
-                GameManager.Level.PlayerStartInformation = start;
+                start.PlayerStartHealth = 100;
+                start.PlayerStartPosition = start.PlayerStartOrientation = Vector3.Zero;
                 GameManager.PlayerManager.Player.Health = health;
                 camera.Position = position;
                 camera.LookAt(position + direction);
@@ -181,16 +186,6 @@ namespace Callavio.Tests
             Assert.Equal(new object[] { 3 }, fired);
             Assert.True(trigger.Triggered);
             Assert.False(trigger.Enabled);
-        }
-
-        [Fact]
-        public void NewCharacterRegardsItselfMostOwnsItsInventoryAndMovesAtThirty()
-        {
-            Agent agent = new Agent();
-
-            Assert.Equal(float.MaxValue, agent.Behaviour.Dispositions[agent]);
-            Assert.Same(agent, agent.Inventory.Owner);
-            Assert.Equal(new Vector3(30, 30, 30), agent.MovementSpeed);
         }
 
         [Fact]

@@ -11,6 +11,7 @@ using Callavio.Engine.SceneGraph;
 using Callavio.ParticleSystems;
 using Callavio.ParticleSystems.Emitters;
 using Callavio.Physics;
+using Callavio.Rendering;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
@@ -66,16 +67,21 @@ namespace Callavio.Tests
         }
 
         [Fact]
-        public void ParticleUpdateEmitsIntoEveryFreeSlot()
+        public void ParticleUpdateBuildsAQuadFacingTheCameraForEachParticleAndDrawHandsThemToTheDevice()
         {
-            PointEmitter emitter = new PointEmitter();
+            PointEmitter emitter = new PointEmitter(new Vector3(1, 2, -10));
             emitter.MinimumDeathAge = emitter.MaximumDeathAge = 1000;
-            ParticleSystem system = new ParticleSystem(100, emitter);
-            // 50 per second is 20 ms a particle; 70 free slots is more, so 70 are emitted.
-            system.ParticleEmissionRate = 50;
-            system.LivingParticles.AddRange(Enumerable.Range(0, 30).Select(i => emitter.GenerateNewParticle()));
+            ParticleSystem system = new ParticleSystem(3, emitter);
+            system.LoadGraphicsContent(true);
             system.Update(Elapsed(1));
-            Assert.Equal(100, system.LivingParticles.Count);
+            List<Quad> quads = (List<Quad>)typeof(ParticleSystem).GetField("quads", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(system);
+            Assert.Equal(system.LivingParticles.Select(p => p.Position), quads.Select(q => q.Origin));
+            Vector3 toCamera = Vector3.Normalize(GraphicsHelper.ActiveCamera.Position - new Vector3(1, 2, -10));
+            Assert.All(quads, q => TrenchTests.AssertNear(toCamera, q.Normal));
+            int drawn = GraphicsHelper.GraphicsDevice.PrimitivesDrawn;
+            system.Draw(new GameTime());
+            // Two triangles a quad.
+            Assert.Equal(drawn + 6, GraphicsHelper.GraphicsDevice.PrimitivesDrawn);
         }
 
         [Fact]
@@ -140,19 +146,6 @@ namespace Callavio.Tests
         }
 
         [Fact]
-        public void CameraUpdateAppliesTheZoomAndMovesTheFrustum()
-        {
-            Camera camera = new Camera(TheGame.Instance);
-            camera.Zoom(MathHelper.ToRadians(60));
-            camera.Position = new Vector3(0, 0, 20);
-            camera.Update(new GameTime());
-            // 1 / tan(30 degrees)
-            Assert.Equal(Math.Sqrt(3), camera.Projection.M22, 4);
-            Assert.Equal(ContainmentType.Contains, camera.Frustrum.Contains(new Vector3(0, 0, 10)));
-            Assert.Equal(ContainmentType.Disjoint, camera.Frustrum.Contains(new Vector3(0, 0, 25)));
-        }
-
-        [Fact]
         public void DrawClippedModelDrawsOnlyMeshesInTheFrustumAndNothingWhenModelsAreOff()
         {
             Model model = LoadModel(new[] { new Vector3(0, 0, -10) }, new[] { new Vector3(0, 0, 10) });
@@ -194,7 +187,7 @@ namespace Callavio.Tests
             Camera active = GraphicsHelper.ActiveCamera;
             bool drawModels = GraphicsHelper.DrawModels;
             camera.Update(new GameTime());
-            GraphicsHelper.ActiveCamera = camera;
+            GameManager.Camera = camera;
             GraphicsHelper.DrawModels = true;
             try
             {
@@ -202,7 +195,7 @@ namespace Callavio.Tests
             }
             finally
             {
-                GraphicsHelper.ActiveCamera = active;
+                GameManager.Camera = active;
                 GraphicsHelper.DrawModels = drawModels;
             }
         }

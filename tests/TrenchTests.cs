@@ -21,7 +21,7 @@ namespace Callavio.Tests
     public class TrenchTests
     {
         [Fact]
-        public void StartLoadsTheNpcAndTheFontAndTheTitleShowsThePlayer()
+        public void StartLoadsTheNpcAndTheFontAndTheTitleShowsThePlayerAndAFrameDrawsTheFpsTheHudAndTheBloom()
         {
             TestTrench trench = TheGame.Instance;
 
@@ -30,6 +30,59 @@ namespace Callavio.Tests
             Assert.NotNull(GraphicsHelper.DefaultFont);
             Assert.StartsWith("FPS: ", trench.TitleWhileRunning);
             Assert.Contains(" Position: ", trench.TitleWhileRunning);
+
+            // A frame draws the FPS counter and the HUD, and the bloom pass lights the dark
+            // pixels beside bright text drawn before it.
+            BrightText text = new BrightText(trench);
+            trench.Components.Add(text);
+            try
+            {
+                trench.Frame(0);
+            }
+            finally
+            {
+                trench.Components.Remove(text);
+            }
+            Viewport viewport = GraphicsHelper.GraphicsDevice.Viewport;
+            int line = GraphicsHelper.DefaultFont.LineSpacing;
+            Assert.True(HasLitPixels(viewport.Width - 100, 10, 90, line, 150));
+            Assert.True(HasLitPixels(10, viewport.Height - line - 10, 300, line, 150));
+            Assert.True(HasLitPixels(88, 100, 10, line, 0));
+        }
+
+        private class BrightText : DrawableGameComponent
+        {
+            public BrightText(Game game)
+                : base(game)
+            {
+                DrawOrder = -1;
+            }
+
+            public override void Draw(GameTime gameTime)
+            {
+                GraphicsHelper.DrawText("Bloom", new Vector2(100, 100), Color.White);
+            }
+        }
+
+        [Fact]
+        public void TheHudIsNotDrawnWhileTheConsoleShows()
+        {
+            TestTrench trench = TheGame.Instance;
+            Viewport viewport = GraphicsHelper.GraphicsDevice.Viewport;
+            int line = GraphicsHelper.DefaultFont.LineSpacing;
+            // The lower part of the HUD's row, below the console's last transcript line.
+            Func<bool> hudRowLit = () => HasLitPixels(10, viewport.Height - line, 300, line - 10, 150);
+            trench.Type(Keys.OemTilde);
+            try
+            {
+                Assert.Equal("", StandardConsole.InputLine.ToString());
+                Assert.False(hudRowLit());
+            }
+            finally
+            {
+                trench.Type(Keys.OemTilde);
+            }
+            Assert.True(hudRowLit());
         }
 
         [Fact]
@@ -186,7 +239,7 @@ namespace Callavio.Tests
                 trench.Type(Keys.Enter);
                 Assert.Equal(new[] { "wq1 ", "wq1: Invalid command." + Environment.NewLine }, StandardConsole.Transcript.Skip(count));
                 Assert.Equal("", StandardConsole.InputLine.ToString());
-                Assert.True(TopLeftHasLightPixels());
+                Assert.True(HasLitPixels(0, 0, 300, 60, 150));
             }
             finally
             {
@@ -196,7 +249,7 @@ namespace Callavio.Tests
                 }
             }
             Assert.True(GraphicsHelper.DrawModels);
-            Assert.False(TopLeftHasLightPixels());
+            Assert.False(HasLitPixels(0, 0, 300, 60, 150));
         }
 
         [Fact]
@@ -368,15 +421,16 @@ namespace Callavio.Tests
             Assert.True(Vector3.Distance(expected, actual) < 1e-4f, "expected " + expected + ", got " + actual);
         }
 
-        private static bool TopLeftHasLightPixels()
+        // Whether the last frame has a pixel with more red than the threshold in the rectangle.
+        private static bool HasLitPixels(int left, int top, int width, int height, int threshold)
         {
             GraphicsDevice device = GraphicsHelper.GraphicsDevice;
-            int width = device.Viewport.Width, height = device.Viewport.Height;
-            ResolveTexture2D texture = new ResolveTexture2D(device, width, height, 1, SurfaceFormat.Color);
+            int frameWidth = device.Viewport.Width;
+            ResolveTexture2D texture = new ResolveTexture2D(device, frameWidth, device.Viewport.Height, 1, SurfaceFormat.Color);
             device.ResolveBackBuffer(texture);
-            Color[] pixels = new Color[width * height];
+            Color[] pixels = new Color[frameWidth * device.Viewport.Height];
             texture.GetData(pixels);
-            return Enumerable.Range(0, 60).Any(y => Enumerable.Range(0, 300).Any(x => pixels[y * width + x].R > 150));
+            return Enumerable.Range(top, height).Any(y => Enumerable.Range(left, width).Any(x => pixels[y * frameWidth + x].R > threshold));
         }
     }
 }

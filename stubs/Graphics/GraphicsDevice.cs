@@ -90,6 +90,9 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public Viewport Viewport { get; set; }
 
+        // Nothing is rasterised, so the count of primitives drawn is what drawing leaves behind.
+        public int PrimitivesDrawn { get; private set; }
+
         public PresentationParameters PresentationParameters
         {
             get { return presentationParameters; }
@@ -190,6 +193,7 @@ namespace Microsoft.Xna.Framework.Graphics
             {
                 throw new ArgumentException("vertexData holds too few vertices for " + primitiveCount + " primitives.", "vertexData");
             }
+            PrimitivesDrawn += primitiveCount;
         }
 
         public void Dispose()

@@ -49,7 +49,6 @@ namespace Callavio.Engine
         public static Camera ActiveCamera
         {
             get { return GameManager.Camera; }
-            set { GameManager.Camera = value; }
         }
 
         /// <summary>

@@ -19,7 +19,6 @@ namespace Callavio.Levels
         public PlayerStartInformation PlayerStartInformation
         {
             get { return playerStartInformation; }
-            set { playerStartInformation = value; }
         }
     }
 }

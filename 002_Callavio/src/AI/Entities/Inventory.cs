@@ -13,10 +13,5 @@ namespace Callavio.AI.Entities
         {
             this.owner = owner;
         }
-
-        public Character Owner
-        {
-            get { return owner; }
-        }
     }
 }

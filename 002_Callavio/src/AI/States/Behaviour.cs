@@ -10,11 +10,6 @@ namespace Callavio.AI.States
     {
         private Dictionary<Character, float> dispositions = new Dictionary<Character, float>();
 
-        public Dictionary<Character, float> Dispositions
-        {
-            get { return dispositions; }
-        }
-
         public void SetCharacterDisposition(Character character, float disposition)
         {
             dispositions[character] = disposition;
