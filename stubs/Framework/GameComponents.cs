@@ -52,8 +52,6 @@ namespace Microsoft.Xna.Framework
     public class GameComponent : IGameComponent, IUpdateable, IDisposable
     {
         private readonly Game game;
-        private bool enabled = true;
-        private int updateOrder;
 
         public GameComponent(Game game)
         {
@@ -66,17 +64,8 @@ namespace Microsoft.Xna.Framework
             get { return game; }
         }
 
-        public bool Enabled
-        {
-            get { return enabled; }
-            set { enabled = value; }
-        }
-
-        public int UpdateOrder
-        {
-            get { return updateOrder; }
-            set { updateOrder = value; }
-        }
+        public bool Enabled { get; set; } = true;
+        public int UpdateOrder { get; set; }
 
         public virtual void Initialize()
         {
