@@ -186,6 +186,11 @@ namespace Callavio.Tests
             Assert.Equal(new object[] { 3 }, fired);
             Assert.True(trigger.Triggered);
             Assert.False(trigger.Enabled);
+
+            // Before Current is set it is null, which does not equal the conditions.
+            Trigger<string> named = new Trigger<string>("Test name", "Test trigger", null);
+            named.Update(new GameTime());
+            Assert.False(named.Triggered);
         }
 
         [Fact]
@@ -224,9 +229,10 @@ namespace Callavio.Tests
             GameManager.Level.ParticleSystems.Add(disabled);
             try
             {
-                new GamePlayGameState().Update(new GameTime());
+                TimeSpan frame = TimeSpan.FromMilliseconds(10);
+                new GamePlayGameState().Update(new GameTime(frame, frame, frame, frame));
 
-                // 10 free slots are more than the 1 ms per particle (1000 / 1000), so all 10 are emitted.
+                // 10 ms at 1000 a second fills the 10 slots.
                 Assert.Equal(10, enabled.LivingParticles.Count);
                 Assert.Empty(disabled.LivingParticles);
             }

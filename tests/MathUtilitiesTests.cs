@@ -79,6 +79,26 @@ namespace Callavio.Tests
         }
 
         [Fact]
+        public void ZUpCameraMatrixTurnsYUpIntoZUpAndKeepsW()
+        {
+            Vector4 up = Vector4.Transform(new Vector4(0, 1, 0, 1), MathUtilities.ZUpCameraMatrix);
+            AssertNear(Vector3.UnitZ, new Vector3(up.X, up.Y, up.Z));
+            Assert.Equal(1, up.W);
+        }
+
+        [Fact]
+        public void ToAxisAngleGivesTheAxisAndAngleOfTheRotation()
+        {
+            // A quarter turn about z: (0, 0, sin 45) and cos 45.
+            Quaternion q = new Quaternion { Z = (float)Math.Sin(Math.PI / 4), W = (float)Math.Cos(Math.PI / 4) };
+            Vector3 axis;
+            float angle;
+            MathUtilities.ToAxisAngle(ref q, out axis, out angle);
+            AssertNear(Vector3.UnitZ, axis);
+            Assert.Equal(Math.PI / 2, angle, 4);
+        }
+
+        [Fact]
         public void OrthonormalizeRotationsKeepsTheStartRowDirectionAndTheTranslation()
         {
             // Start row 2 = (0,0,2); row 0 = (1,0,1) loses (0,0,1); row 1 = (1,1,1) loses (0,0,1) and (1,0,0).
@@ -255,6 +275,10 @@ namespace Callavio.Tests
             Assert.Equal(1, distance, 4);
             Assert.False(MathUtilities.IntersectRayWithBoundingBox(box, out distance, new Vector3(-2, 3, 0.5f), Vector3.UnitX));
             Assert.False(MathUtilities.IntersectRayWithBoundingBox(box, out distance, new Vector3(-2, 0.5f, 0.5f), -Vector3.UnitX));
+            // An origin on a face plane hits at once only when it lies on the box.
+            Assert.False(MathUtilities.IntersectRayWithBoundingBox(box, out distance, new Vector3(0, 3, 0.5f), Vector3.UnitY));
+            Assert.True(MathUtilities.IntersectRayWithBoundingBox(box, out distance, new Vector3(1, 0.5f, 0.5f), Vector3.UnitX));
+            Assert.Equal(0, distance);
         }
 
         [Fact]

@@ -45,15 +45,15 @@ namespace Callavio.Tests
                 PointEmitter emitter = new PointEmitter(new Vector3(1, 2, 3));
                 emitter.MinimumDeathAge = emitter.MaximumDeathAge = 1000;
                 emitter.MinimumSize = emitter.MaximumSize = 1;
-                ParticleSystem system = new ParticleSystem(1, emitter);
-                system.Update(Elapsed(0));
+                ParticleSystem system = new ParticleSystem(1, emitter) { ParticleEmissionRate = 1000 };
+                system.Update(Elapsed(1));
                 system.Update(Elapsed(2));
                 Particle particle = Assert.Single(system.LivingParticles);
-                // Per ms: acceleration 2 * (0, -1, 0), velocity 2 * (0, -2, 0), position (1, 2, 3) + 2 * (0, -4, 0)
+                // Per ms: velocity 2 * (0, -1, 0), position (1, 2, 3) + 2 * (0, -2, 0); the acceleration stays as emitted.
                 Assert.Equal(2, particle.Age);
-                Assert.Equal(new Vector3(0, -2, 0), particle.Acceleration);
-                Assert.Equal(new Vector3(0, -4, 0), particle.Velocity);
-                Assert.Equal(new Vector3(1, -6, 3), particle.Position);
+                Assert.Equal(Vector3.Zero, particle.Acceleration);
+                Assert.Equal(new Vector3(0, -2, 0), particle.Velocity);
+                Assert.Equal(new Vector3(1, -2, 3), particle.Position);
                 system.Update(Elapsed(999));
                 Assert.Equal(1001, Assert.Single(system.LivingParticles).Age);
                 // Past its DeathAge of 1000 it goes now, and a new particle takes the free slot.
@@ -67,11 +67,29 @@ namespace Callavio.Tests
         }
 
         [Fact]
+        public void ParticleUpdateEmitsAtTheRateIntoTheFreeSlotsAndLoweringMaxParticlesDropsTheRest()
+        {
+            PointEmitter emitter = new PointEmitter(Vector3.Zero);
+            emitter.MinimumDeathAge = emitter.MaximumDeathAge = 1000;
+            ParticleSystem system = new ParticleSystem(10, emitter) { ParticleEmissionRate = 500 };
+            // 2.5 due over 5 ms at 500 a second: 2 now, and the half carries to the next frame.
+            system.Update(Elapsed(5));
+            Assert.Equal(2, system.LivingParticles.Count);
+            system.Update(Elapsed(1));
+            Assert.Equal(3, system.LivingParticles.Count);
+            // 50 due, and the 7 free slots take 7.
+            system.Update(Elapsed(100));
+            Assert.Equal(10, system.LivingParticles.Count);
+            system.MaxParticles = 4;
+            Assert.Equal(4, system.LivingParticles.Count);
+        }
+
+        [Fact]
         public void ParticleUpdateBuildsAQuadFacingTheCameraForEachParticleAndDrawHandsThemToTheDevice()
         {
             PointEmitter emitter = new PointEmitter(new Vector3(1, 2, -10));
             emitter.MinimumDeathAge = emitter.MaximumDeathAge = 1000;
-            ParticleSystem system = new ParticleSystem(3, emitter);
+            ParticleSystem system = new ParticleSystem(3, emitter) { ParticleEmissionRate = 3000 };
             system.LoadGraphicsContent(true);
             system.Update(Elapsed(1));
             List<Quad> quads = (List<Quad>)typeof(ParticleSystem).GetField("quads", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(system);
@@ -89,13 +107,19 @@ namespace Callavio.Tests
         {
             List<Agent> octants = OctantAgents();
             Agent middle = AgentWith(new[] { -Vector3.One, Vector3.One });
-            SceneNode root = new SceneNode(octants.Concat(new[] { middle }));
+            // Two meshes in the (1, 1, 1) octant, and two in opposite octants.
+            Agent pair = AgentWith(new[] { new Vector3(1.2f), new Vector3(1.4f) }, new[] { new Vector3(1.6f), new Vector3(1.8f) });
+            Agent split = AgentWith(new[] { new Vector3(-1.2f), new Vector3(-1.4f) }, new[] { new Vector3(1.2f), new Vector3(1.4f) });
+            SceneNode root = new SceneNode(octants.Concat(new[] { middle, pair, split }));
             root.Initialize();
-            // No child wholly holds the middle entity, so it stays in the node.
-            Assert.Equal(new PhysicalEntity[] { middle }, root.Entities);
+            // No child wholly holds the middle entity or both meshes of the split one, so they stay in the node.
+            Assert.Equal(new PhysicalEntity[] { middle, split }, root.Entities);
             List<SceneNode> children = Children(root);
             Assert.Equal(8, children.Count);
-            Assert.All(children, child => Assert.Contains(Assert.Single(child.Entities), octants));
+            // Each of the others is held once.
+            IEnumerable<PhysicalEntity> held = children.SelectMany(child => child.Entities);
+            Assert.Equal(9, held.Count());
+            Assert.All(octants.Concat(new[] { pair }), entity => Assert.Contains(entity, held));
         }
 
         [Fact]

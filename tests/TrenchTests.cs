@@ -232,7 +232,13 @@ namespace Callavio.Tests
             {
                 Assert.True(StandardConsole.DefaultConsole.Visible);
                 Assert.False(GraphicsHelper.DrawModels);
-                trench.Type(Keys.W, Keys.Q, Keys.D1, Keys.Space, Keys.D2, Keys.Back);
+                trench.Type(Keys.W, Keys.Q, Keys.D1, Keys.Space, Keys.D2);
+                // Held for three frames, Backspace removes one character.
+                InputFeed.Press(Keys.Back);
+                trench.Frame(0.01);
+                trench.Frame(0.01);
+                trench.Frame(0.01);
+                InputFeed.Release(Keys.Back);
                 Assert.Equal(start, camera.Position);
                 Assert.Equal("wq1 ", StandardConsole.InputLine.ToString());
                 int count = StandardConsole.Transcript.Count;

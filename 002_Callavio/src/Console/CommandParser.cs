@@ -33,17 +33,18 @@ namespace Callavio.Console
             // Consecutive spaces yield empty arguments, and an empty line looks up the empty name.
             string[] commandArgs = commandLine.Split(' ');
 
+            ExecuteCommandFromString command;
             try
             {
-                ExecuteCommandFromString command = commands[commandArgs[0].ToLower()];
-                // Exceptions thrown by the command itself pass through unchanged; only a missing
-                // name is turned into CommandFailedException.
-                command(commandArgs);
+                command = commands[commandArgs[0].ToLower()];
             }
             catch (KeyNotFoundException)
             {
                 throw new CommandFailedException(commandArgs);
             }
+            // Exceptions thrown by the command itself pass through unchanged; only a missing
+            // name is turned into CommandFailedException.
+            command(commandArgs);
         }
 
         public static Dictionary<string, ExecuteCommandFromString> Commands

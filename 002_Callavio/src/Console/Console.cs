@@ -38,7 +38,7 @@ namespace Callavio.Console
 
         public override void Draw(GameTime gameTime)
         {
-            if (StandardConsole.Transcript.Count <= 0)
+            if (StandardConsole.Transcript.Count <= 0 && StandardConsole.InputLine.Length == 0)
             {
                 return;
             }

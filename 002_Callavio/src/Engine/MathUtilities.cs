@@ -31,7 +31,7 @@ namespace Callavio.Engine
             0, -1, 0, 0,
 
             // fourth row of 4x4 matrix
-            0, 0, 0, 0
+            0, 0, 0, 1
         );
 
         /// <summary>
@@ -1262,7 +1262,7 @@ namespace Callavio.Engine
             // and the axis infinite or NaN.
             float inverseSin = 1.0f / Sin(angle);
             angle *= 2.0f;
-            axis = new Vector3(-q.X * inverseSin, -q.Y * inverseSin, -q.Z * inverseSin);
+            axis = new Vector3(q.X * inverseSin, q.Y * inverseSin, q.Z * inverseSin);
         }
 
         /// <summary>
@@ -1586,8 +1586,10 @@ namespace Callavio.Engine
                 float directionComponent = Dot(ref planes[i].Normal, ref direction);
                 float originComponent = DistanceToPoint(ref planes[i], ref origin);
 
-                if (AlmostZero(originComponent))
+                // An origin on a face plane starts on the box only if it also lies within the box.
+                if (AlmostZero(originComponent) && box.Contains(new BoundingSphere(origin, 0.0f)) != ContainmentType.Disjoint)
                 {
+                    hitDistance = 0.0f;
                     return true;
                 }
                 else if (AlmostZero(directionComponent))

@@ -34,8 +34,12 @@ namespace Callavio.ParticleSystems
             set
             {
                 maxParticles = value;
-                // List<T> throws if Capacity is set below Count, so this fails while more
-                // particles are alive than the new maximum.
+                // List<T> throws if Capacity is set below Count, so the particles and quads past
+                // the new maximum are dropped first.
+                if (livingParticles.Count > maxParticles)
+                    livingParticles.RemoveRange(maxParticles, livingParticles.Count - maxParticles);
+                if (quads.Count > maxParticles)
+                    quads.RemoveRange(maxParticles, quads.Count - maxParticles);
                 livingParticles.Capacity = maxParticles;
                 quads.Capacity = maxParticles;
             }
@@ -43,6 +47,8 @@ namespace Callavio.ParticleSystems
 		ParticleEmitter emitter;
 		float particleEmissionRate;
 		int emissionRateMilliHertz;
+		// Particles due from earlier frames, less than one.
+		float particlesDue;
 
         public override void Initialize()
         {
@@ -61,9 +67,9 @@ namespace Callavio.ParticleSystems
                 // Only checked in debug builds.
                 Debug.Assert(value >= 0);
                 particleEmissionRate = value;
-                // Stores the whole milliseconds per particle, truncated; e.g. a rate of 4 gives
-                // 250, and 3 gives 333.
-                emissionRateMilliHertz = (int)(1000f/value);
+                // Stores the rate of particles per second in milliHertz, truncated; e.g. a rate of
+                // 4 gives 4000, and 0 gives 0.
+                emissionRateMilliHertz = (int)(1000f*value);
             }        
         }
 
@@ -84,16 +90,13 @@ namespace Callavio.ParticleSystems
                     i--; // step back so the particle that moved into this slot is not skipped
                     continue;
                 }
-                // The order of the steps below matters: acceleration gets this frame's gravity
-                // first, then velocity uses the new acceleration, then position uses the new
-                // velocity.
+                // The order of the steps below matters: velocity uses the particle's own
+                // acceleration plus gravity, then position uses the new velocity.
                 Particle particle = livingParticles[i];                  
 				// update particle's age
                 particle.Age = particle.Age + elapsedMillis;
-                // update acceleration from gravity
-                particle.Acceleration = particle.Acceleration + elapsedMillis * PhysicsManager.GlobalGravity;
-                // update velocity from acceleration
-                particle.Velocity = particle.Velocity + elapsedMillis*particle.Acceleration;
+                // update velocity from acceleration and gravity
+                particle.Velocity = particle.Velocity + elapsedMillis*(particle.Acceleration + PhysicsManager.GlobalGravity);
                 // update position from velocity
                 particle.Position = particle.Position + elapsedMillis * particle.Velocity;
 
@@ -103,10 +106,14 @@ namespace Callavio.ParticleSystems
 			}
 
 			// kick out new particles
-            int rateToEmit = (maxParticles - livingParticles.Count) > emissionRateMilliHertz ? maxParticles - livingParticles.Count : emissionRateMilliHertz;
+            particlesDue += elapsedMillis * emissionRateMilliHertz / 1000000f;
+            int rateToEmit = (maxParticles - livingParticles.Count) > (int)particlesDue ? (int)particlesDue : maxParticles - livingParticles.Count;
             Debug.Assert(rateToEmit >= 0);
-			// The count emitted is the larger of the free slots and emissionRateMilliHertz; e.g.
-			// max 100, 30 living, value 20 emits 70.
+            particlesDue -= (int)particlesDue;
+			// The count emitted is the smaller of the free slots and the whole particles due at
+			// the emission rate over this frame and the fractions left from earlier ones; e.g.
+			// max 100, 30 living, rate 1000 over 20 ms emits 20. Particles due with no free slot
+			// are dropped.
 			for (int i = 0; i < rateToEmit; i++)
             {
                 livingParticles.Add(emitter.GenerateNewParticle());

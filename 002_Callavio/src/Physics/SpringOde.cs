@@ -12,8 +12,7 @@ namespace Callavio.Physics
             set
             {
                 mass = value;
-                // A mass of 0, as in the parameterless constructor, makes inverseMass infinite in
-                // double arithmetic, not an exception.
+                // A mass of 0 makes inverseMass infinite in double arithmetic, not an exception.
                 inverseMass = 1 / mass;
             }
         }
@@ -54,7 +53,7 @@ namespace Callavio.Physics
             DependantVariables[0] = 0; // Initial velocity
             DependantVariables[1] = initialDeflection;// Initial displacement
         }
-        public SpringOde() : this(0, 0, 0, 0) { }
+        public SpringOde() : this(1, 0, 0, 0) { }
         #region Ode methods
         /// <summary>
         /// Gets the value of the right hand side of the ODE

@@ -70,9 +70,9 @@ namespace Callavio.Player
         public override void Initialize()
         {
             upDir = Vector3.Up;
-            // Added on every Initialize call; the list is static, so a second Player or
-            // re-initialisation doubles gravity.
-            actingForces.Add(new Vector3(0f, -9.8f, 0f));
+            // The list is static and shared by every Player, so gravity is added only once.
+            if (!actingForces.Contains(new Vector3(0f, -9.8f, 0f)))
+                actingForces.Add(new Vector3(0f, -9.8f, 0f));
             ExternalForcesEnabled = Properties.Settings.Default.ExternalForcesEnabled;
             Mass = 100f;
 

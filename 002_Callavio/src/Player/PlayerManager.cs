@@ -21,6 +21,7 @@ namespace Callavio.Player
                 Callavio.Properties.Settings.Default.PlayerName = Environment.UserName;
                 Callavio.Properties.Settings.Default.Save();
                 playerName = Callavio.Properties.Settings.Default.PlayerName;
+                Name = playerName + " Manager";
             }
 
             player = new Player(playerName, game);

@@ -56,9 +56,9 @@ namespace Callavio.AI.Entities
 
 		protected virtual bool CheckForConditions () 
 		{
-			// This throws when current is a null reference. Equality follows the Equals override
-			// of T.
-			if (current.Equals(conditions))
+			// A null current equals only null conditions. Otherwise equality follows the Equals
+			// override of T.
+			if (Equals(current, conditions))
             {
 				return true;
 			}

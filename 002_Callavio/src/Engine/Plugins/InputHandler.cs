@@ -274,7 +274,7 @@ namespace Callavio.Engine.Plugins
                         Console.StandardConsole.WriteLine(ex.Commands[0] + ": Invalid command.");
                     }
                 }
-                else if (keyboardState.IsKeyDown(Keys.Back))
+                else if (IsKeyJustPressed(Keys.Back))
                 {
                     if (Console.StandardConsole.InputLine.Length >= 1)
                     {

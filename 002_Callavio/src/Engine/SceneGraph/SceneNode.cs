@@ -108,17 +108,19 @@ namespace Callavio.Engine.SceneGraph
             // Assign models to containing subdivisions.
             foreach (PhysicalEntity ent in new List<PhysicalEntity>(entities))
             {
-                foreach (ModelMesh mesh in ent.Model.Meshes)
+                for (int j = 0; j < nodes.Length; j++)
                 {
-                    for (int j = 0; j < nodes.Length; j++)
+                    // Only a full containment of every mesh's sphere moves the entity, once. An
+                    // entity that no child fully contains stays in this node.
+                    bool contains = ent.Model.Meshes.Count > 0;
+                    foreach (ModelMesh mesh in ent.Model.Meshes)
                     {
-                        // Only a full containment of a mesh's sphere moves the entity. An entity
-                        // that no child fully contains stays in this node.
-                        if (nodes[j].bounds.Contains(mesh.BoundingSphere) == ContainmentType.Contains)
-                        {
-                            this.TransferOwnership(nodes[j], ent);
-                            break;
-                        }
+                        contains &= nodes[j].bounds.Contains(mesh.BoundingSphere) == ContainmentType.Contains;
+                    }
+                    if (contains)
+                    {
+                        this.TransferOwnership(nodes[j], ent);
+                        break;
                     }
                 }
             }
