@@ -209,9 +209,9 @@ namespace Callavio.ParticleSystems
             Vector3 velocity = GenerateInitialVelocity();
             Vector3 acceleration = GenerateInitialAcceleration();
             float size = GenerateInitialSize();
-            float velocityDecay = GenerateDeathAge();
+            float deathAge = GenerateDeathAge();
             Color color = GenerateInitialColor();
-            return new Particle(position, velocity, acceleration, size, velocityDecay, color);
+            return new Particle(position, velocity, acceleration, size, deathAge, color);
         }
 
         public Vector3 CentrePosition

@@ -107,14 +107,14 @@ namespace Callavio.ParticleSystems
 
 			// kick out new particles
             particlesDue += elapsedMillis * emissionRateMilliHertz / 1000000f;
-            int rateToEmit = (maxParticles - livingParticles.Count) > (int)particlesDue ? (int)particlesDue : maxParticles - livingParticles.Count;
-            Debug.Assert(rateToEmit >= 0);
+            int particlesToEmit = (maxParticles - livingParticles.Count) > (int)particlesDue ? (int)particlesDue : maxParticles - livingParticles.Count;
+            Debug.Assert(particlesToEmit >= 0);
             particlesDue -= (int)particlesDue;
 			// The count emitted is the smaller of the free slots and the whole particles due at
 			// the emission rate over this frame and the fractions left from earlier ones; e.g.
 			// max 100, 30 living, rate 1000 over 20 ms emits 20. Particles due with no free slot
 			// are dropped.
-			for (int i = 0; i < rateToEmit; i++)
+			for (int i = 0; i < particlesToEmit; i++)
             {
                 livingParticles.Add(emitter.GenerateNewParticle());
             }

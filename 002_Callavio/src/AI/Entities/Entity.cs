@@ -185,8 +185,8 @@ namespace Callavio.AI.Entities
 
                     try
                     {
-                        object y = otherInfo.GetValue(item, null);
-                        info.SetValue(this, y, null);
+                        object value = otherInfo.GetValue(item, null);
+                        info.SetValue(this, value, null);
                     }
                     catch (ArgumentException)
                     {

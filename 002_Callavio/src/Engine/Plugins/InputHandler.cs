@@ -496,8 +496,8 @@ namespace Callavio.Engine.Plugins
 
         public static void SaveMappings(Stream stream)
         {
-            var s = new XmlSerializer(typeof(List<KeyMapping>));
-            s.Serialize(stream, boundCommands);
+            var serializer = new XmlSerializer(typeof(List<KeyMapping>));
+            serializer.Serialize(stream, boundCommands);
         }
 
         /// <summary>
