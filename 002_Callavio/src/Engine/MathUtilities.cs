@@ -974,7 +974,7 @@ namespace Callavio.Engine
             //[   0   0 az	1]
             //[   0   0 bz	0]
 
-            float y = 1.0f / (float)System.Math.Tan((double)(fovY / 2.0f));
+            float y = 1.0f / (float)System.Math.Tan(fovY / 2.0f);
             // y is cot(fovY / 2). fovY = pi/2 gives y = 1, and an aspect of 2 then gives x = 0.5.
             float x = y / aspect;
 
@@ -1621,7 +1621,7 @@ namespace Callavio.Engine
                     float distance = DistanceToPoint(ref planes[j], ref hitLocation);
                     // The 0.00015 slack lets hits that land exactly on an edge or corner pass
                     // despite float rounding.
-                    insideBox = distance + 0.00015f >= 0.0f ? true : false;
+                    insideBox = distance + 0.00015f >= 0.0f;
                 }
             }
             return insideBox;

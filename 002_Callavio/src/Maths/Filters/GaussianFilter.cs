@@ -18,9 +18,7 @@ namespace Callavio.Maths.Filters
 
         public override float Evaluate(float location)
         {
-            float first = (float)Math.Pow(MathHelper.E, -(location * location) / 2);
-                        
-            return oneOverRootTwoPi * first;
+            return oneOverRootTwoPi * (float)Math.Pow(MathHelper.E, -(location * location) / 2);
         }
     }
 }

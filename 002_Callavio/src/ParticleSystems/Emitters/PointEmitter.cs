@@ -14,8 +14,7 @@ namespace Callavio.ParticleSystems.Emitters
         protected override float GenerateDeathAge()
         {
             // Uniform in [MinimumDeathAge, MinimumDeathAge + DeathSpan).
-            float age = (float)r.NextDouble() * DeathSpan + MinimumDeathAge;
-            return age;
+            return (float)r.NextDouble() * DeathSpan + MinimumDeathAge;
         }
         protected override Color GenerateInitialColor()
         {
@@ -28,13 +27,11 @@ namespace Callavio.ParticleSystems.Emitters
             // example a minimum of 0.2 and a span of 0.5 give 0.2 to 0.7.
             color = color * ColorSpan.ToVector4();
             color = color + MinimumColorValue.ToVector4();
-            Color col = new Color(color);
-            return col;
+            return new Color(color);
         }
         protected override float GenerateInitialSize()
         {
-            float size = (float)r.NextDouble() * SizeSpan + MinimumSize;
-            return size;
+            return (float)r.NextDouble() * SizeSpan + MinimumSize;
         }
         protected override Vector3 GenerateInitialAcceleration()
         {
