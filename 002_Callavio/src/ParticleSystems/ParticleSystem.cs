@@ -107,9 +107,10 @@ namespace Callavio.ParticleSystems
 
 			// kick out new particles
             particlesDue += elapsedMillis * emissionRateMilliHertz / 1000000f;
-            int particlesToEmit = (maxParticles - livingParticles.Count) > (int)particlesDue ? (int)particlesDue : maxParticles - livingParticles.Count;
+            int wholeParticlesDue = (int)particlesDue;
+            particlesDue -= wholeParticlesDue;
+            int particlesToEmit = Math.Min(maxParticles - livingParticles.Count, wholeParticlesDue);
             Debug.Assert(particlesToEmit >= 0);
-            particlesDue -= (int)particlesDue;
 			// The count emitted is the smaller of the free slots and the whole particles due at
 			// the emission rate over this frame and the fractions left from earlier ones; e.g.
 			// max 100, 30 living, rate 1000 over 20 ms emits 20. Particles due with no free slot

@@ -71,8 +71,9 @@ namespace Callavio.Player
         {
             upDir = Vector3.Up;
             // The list is static and shared by every Player, so gravity is added only once.
-            if (!actingForces.Contains(new Vector3(0f, -9.8f, 0f)))
-                actingForces.Add(new Vector3(0f, -9.8f, 0f));
+            Vector3 gravity = new Vector3(0f, -9.8f, 0f);
+            if (!actingForces.Contains(gravity))
+                actingForces.Add(gravity);
             ExternalForcesEnabled = Properties.Settings.Default.ExternalForcesEnabled;
             Mass = 100f;
 
